@@ -1,0 +1,43 @@
+using CMSImport.UmbracoDataProvider.Export.ExportEntities.DataTypes;
+using System.Text;
+
+namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
+{
+  [ValueParser(PropertyEditorAlias = "Umbraco.DropDownMultiple")]
+  [ValueParser(PropertyEditorAlias = "928639ed-9c73-4028-920c-1e55dbb68783")]
+  [ValueParser(PropertyEditorAlias = "b4471851-82b6-4c75-afa4-39fa9c6a75e9")]
+  [ValueParser(PropertyEditorAlias = "Umbraco.CheckBoxList")]
+  public class MultiValueListParser : ValueParser
+  {
+    /// <summary>
+    /// Each comma-separated prevalue id is replaced by its text; for example "12,13" may become
+    /// "Red,Blue", and unknown ids stay as they are.
+    /// </summary>
+    public override object Parse(UmbracoPropertyInfo propertyInfo, object value, string connectionstring)
+    {
+      if (value != null)
+      {
+        var prevs = new Prevalues(propertyInfo.PropertyEditorAlias, connectionstring);
+
+        StringBuilder result = new StringBuilder();
+
+        string[] values = value.ToString().Split(',');
+        for (int i = 0; i < values.Length; i++)
+        {
+          string mval = values[i];
+
+          if (result.Length > 0)
+            result.Append(',');
+
+          // FindLast means the last prevalue with a matching id wins when ids repeat.
+          var prevResult = prevs.Items.FindLast(p => p.ID == mval);
+          result.Append(prevResult != null ? prevResult.Value : mval);
+        }
+
+        return result.ToString();
+      }
+
+      return value;
+    }
+  }
+}

@@ -1,0 +1,24 @@
+using CMSImport.Extensions.TypeExtensions;
+using CMSImportLibrary.Helpers;
+
+namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
+{
+  [ValueParser(PropertyEditorAlias = "Umbraco.ImageCropper")]
+  public class UmbracoImageCropperValueParser : ValueParser
+  {
+    public override object Parse(UmbracoPropertyInfo propertyInfo, object value, string connectionstring)
+    {
+      // Only JSON values are read; when "src" is empty or missing, the original value is returned
+      // unchanged.
+      if (value.AsString().IsJSON())
+      {
+        var jobject = JSONHelper.GetValue(value.AsString(), "src");
+
+        if (!string.IsNullOrWhiteSpace(jobject))
+          return jobject;
+      }
+
+      return value;
+    }
+  }
+}
