@@ -150,10 +150,10 @@ namespace CMSImport.UmbracoDataProvider.Members
             {
                 _memberTypesList.DataSource =
                     new MemberTypeEntities(_dataSourceTextBox.Text).MemberTypes;
-                // Each member type shows its Text and posts back its Alias, which becomes
+                // Each member type shows its name and posts back its alias, which becomes
                 // MemberTypeAlias.
-                _memberTypesList.DataTextField = "Text";
-                _memberTypesList.DataValueField = "Alias";
+                _memberTypesList.DataTextField = "MemberTypeName";
+                _memberTypesList.DataValueField = "MemberTypeAlias";
                 _memberTypesList.DataBind();
 
                 MemberTypesInitialized = true;

@@ -80,13 +80,14 @@ namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
         if (int.TryParse(id, out mediaId))
         {
           exportednodeEntity = new ExportNodeEntity(mediaId, connectionstring);
+
+          if (result.Length > 0)
+            result.Append(',');
+
           // A numeric id whose node has no name is kept as the id itself; non-numeric entries are
           // dropped.
           if (!string.IsNullOrWhiteSpace(exportednodeEntity.Name))
           {
-            if (result.Length > 0)
-              result.Append(',');
-
             result.Append(Export.Helpers.MediaHelper.GetFileName(exportednodeEntity, connectionstring));
           } else
           {

@@ -30,7 +30,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
             result.Append(',');
 
           // FindLast means the last prevalue with a matching id wins when ids repeat.
-          var prevResult = prevs.Items.FindLast(p => p.ID == mval);
+          var prevResult = prevs.Items.FindLast(p => p.Id.ToString() == mval);
           result.Append(prevResult != null ? prevResult.Value : mval);
         }
 

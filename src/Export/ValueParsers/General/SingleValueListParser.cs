@@ -14,9 +14,8 @@ namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
       if (value != null)
       {
         var prevs = new Prevalues(propertyInfo.PropertyEditorAlias, connectionstring);
-        // The object value is compared by reference to the string ID, so the match depends on the
-        // value's runtime type.
-        var prevResult = prevs.Items.FindLast(p => p.ID == value);
+        // The value is compared as text with the prevalue id; the last match wins.
+        var prevResult = prevs.Items.FindLast(p => p.Id.ToString() == value.ToString());
 
         if (prevResult != null)
           value = prevResult.Value;
