@@ -93,10 +93,9 @@ namespace CMSImportLibrary.Helpers
         /// </summary>
         public static int FindRelatedIdFromRelation(string relationValue, string importProviderAlias)
         {
-            KeyValuePair<int, Guid> related;
-            lock (relations)
-                if (relations.TryGetValue(RelationKey(relationValue, importProviderAlias), out related))
-                    return related.Key;
+            var related = FindRelation(relationValue, importProviderAlias);
+            if (related.HasValue)
+                return related.Value.Key;
             int oldId;
             int.TryParse(relationValue.Substring(relationValue.LastIndexOf('|') + 1), out oldId);
             return oldId;
@@ -107,11 +106,15 @@ namespace CMSImportLibrary.Helpers
         /// </summary>
         public static Guid? FindRelatedGuidFromRelation(string relationValue, string importProviderAlias)
         {
+            var related = FindRelation(relationValue, importProviderAlias);
+            return related.HasValue ? related.Value.Value : (Guid?)null;
+        }
+
+        private static KeyValuePair<int, Guid>? FindRelation(string relationValue, string importProviderAlias)
+        {
             KeyValuePair<int, Guid> related;
             lock (relations)
-                if (relations.TryGetValue(RelationKey(relationValue, importProviderAlias), out related))
-                    return related.Value;
-            return null;
+                return relations.TryGetValue(RelationKey(relationValue, importProviderAlias), out related) ? related : (KeyValuePair<int, Guid>?)null;
         }
     }
 

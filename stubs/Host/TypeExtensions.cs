@@ -94,7 +94,7 @@ namespace CMSImportLibrary.TypeExtensions
 
         public static bool HasAny<T>(this IEnumerable<T> items)
         {
-            return items != null && items.Any();
+            return ContainsItems(items);
         }
     }
 
