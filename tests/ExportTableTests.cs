@@ -16,10 +16,8 @@ namespace CMSImport.UmbracoDataProvider.Tests
             "INSERT INTO cmsPropertyType (id, contentTypeId, alias, propertyEditorAlias) VALUES " +
             "(20, 1100, 'bodyText', 'Umbraco.TinyMCEv3'), (21, 1100, 'related', 'Umbraco.MultiNodeTreePicker'), " +
             "(30, 1300, 'avatar', 'ead69342-f06d-4253-83ac-28000225583b'), (31, 1300, 'mentor', '39F533E4-0551-4505-A64B-E0425C5CE775')",
-            "INSERT INTO cmsContentXml (nodeId, xml) VALUES (1201, '<textPage id=\"1201\" parentID=\"1200\" nodeName=\"About\"><bodyText>World</bodyText><related>1061</related></textPage>')",
-            "INSERT INTO umbracoNode (id, text, nodeObjectType) VALUES (-3, 'Member groups', 'groups'), (3001, 'Gold', 'groups'), (3002, 'Silver', 'groups')",
-            "INSERT INTO cmsMember (nodeId, LoginName) VALUES (4001, 'jdoe')"
-        }).ToArray());
+            "INSERT INTO cmsContentXml (nodeId, xml) VALUES (1201, '<textPage id=\"1201\" parentID=\"1200\" nodeName=\"About\"><bodyText>World</bodyText><related>1061</related></textPage>')"
+        }).Concat(SourceDatabase.Members).ToArray());
 
         [Fact]
         public void NodeXmlBecomesOneParsedColumnAProperty()

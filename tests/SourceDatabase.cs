@@ -49,6 +49,15 @@ namespace CMSImport.UmbracoDataProvider.Tests
             "(1060, 5, '/media/1060/beach.jpg', NULL), (1061, 5, NULL, '{\"src\": \"/media/1061/sunset.jpg\", \"crops\": []}')"
         };
 
+        /// <summary>
+        /// Member groups Gold (3001) and Silver (3002), of node -3's type, and member 4001 (jdoe).
+        /// </summary>
+        public static readonly string[] Members =
+        {
+            "INSERT INTO umbracoNode (id, text, nodeObjectType) VALUES (-3, 'Member groups', 'groups'), (3001, 'Gold', 'groups'), (3002, 'Silver', 'groups')",
+            "INSERT INTO cmsMember (nodeId, LoginName) VALUES (4001, 'jdoe')"
+        };
+
         public const string SunsetKey = "6d0e2f2a-3c51-4a3b-8c67-2b9d1d7e1061";
     }
 }

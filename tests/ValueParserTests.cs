@@ -9,10 +9,8 @@ namespace CMSImport.UmbracoDataProvider.Tests
         private static readonly string Source = SourceDatabase.Create(SourceDatabase.Media.Concat(new[]
         {
             "INSERT INTO cmsDataType (nodeId, propertyEditorAlias) VALUES (2000, 'Umbraco.CheckBoxList'), (2001, 'Umbraco.DropDown')",
-            "INSERT INTO cmsDataTypePreValues (id, datatypeNodeId, value) VALUES (12, 2000, 'Red'), (13, 2000, 'Blue'), (14, 2001, 'Green'), (15, 2001, 'Yellow')",
-            "INSERT INTO umbracoNode (id, text, nodeObjectType) VALUES (-3, 'Member groups', 'groups'), (3001, 'Gold', 'groups'), (3002, 'Silver', 'groups')",
-            "INSERT INTO cmsMember (nodeId, LoginName) VALUES (4001, 'jdoe')"
-        }).ToArray());
+            "INSERT INTO cmsDataTypePreValues (id, datatypeNodeId, value) VALUES (12, 2000, 'Red'), (13, 2000, 'Blue'), (14, 2001, 'Green'), (15, 2001, 'Yellow')"
+        }).Concat(SourceDatabase.Members).ToArray());
 
         private static object Parse(string propertyEditorAlias, object value)
         {
