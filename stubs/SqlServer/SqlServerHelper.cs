@@ -2,8 +2,9 @@
 // it. SQL Server can't run here: each statement is first parsed by the T-SQL parser
 // (Microsoft.SqlServer.TransactSql.ScriptDom) and refused, as SQL Server refuses it, when it does not
 // parse or uses a variable that no parameter declares; a statement that passes runs on SQLite
-// (Mono.Data.Sqlite) against the file that the connection string's Data Source names. Only TOP n,
-// which SQLite lacks, is rewritten (to LIMIT n).
+// (Mono.Data.Sqlite) against the file that the connection string's Data Source names. Only what
+// SQLite lacks is rewritten: TOP n (to LIMIT n) and PIVOT over a derived table (to GROUP BY with one
+// aggregate of CASE a pivoted column).
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -155,20 +156,60 @@ namespace CMSImportLibrary.Helpers
                 edits.Add(Tuple.Create(top.StartOffset, top.FragmentLength, string.Empty));
                 edits.Add(Tuple.Create(query.StartOffset + query.FragmentLength, 0, " LIMIT " + sql.Substring(top.Expression.StartOffset, top.Expression.FragmentLength)));
             }
+            foreach (var pivot in visitor.Pivots)
+                edits.Add(Tuple.Create(pivot.StartOffset, pivot.FragmentLength, ToGroupBy(pivot, sql)));
             foreach (var edit in edits.OrderByDescending(e => e.Item1))
                 sql = sql.Remove(edit.Item1, edit.Item2).Insert(edit.Item1, edit.Item3);
             return sql;
         }
 
+        /// <summary>
+        /// "(SELECT ...) AS s PIVOT (AGG(v) FOR p IN ([a], [b])) AS t" as "(SELECT other columns,
+        /// AGG(CASE WHEN p = 'a' THEN v END) AS [a], ... FROM (SELECT ...) AS s GROUP BY other columns) AS t".
+        /// </summary>
+        private static string ToGroupBy(PivotedTableReference pivot, string sql)
+        {
+            var source = pivot.TableReference as QueryDerivedTable;
+            var query = source == null ? null : source.QueryExpression as QuerySpecification;
+            if (query == null || pivot.ValueColumns.Count != 1 || query.SelectElements.Any(e => !(e is SelectScalarExpression)))
+                throw new NotSupportedException("PIVOT over anything but a derived table's listed columns");
+            var pivotColumn = pivot.PivotColumn.MultiPartIdentifier.Identifiers.Last().Value;
+            var valueColumn = pivot.ValueColumns[0].MultiPartIdentifier.Identifiers.Last().Value;
+            var grouping = query.SelectElements.Cast<SelectScalarExpression>()
+                .Select(e => e.ColumnName != null ? e.ColumnName.Value : ((ColumnReferenceExpression)e.Expression).MultiPartIdentifier.Identifiers.Last().Value)
+                .Where(c => !c.Equals(pivotColumn, StringComparison.OrdinalIgnoreCase) && !c.Equals(valueColumn, StringComparison.OrdinalIgnoreCase)).ToList();
+            var conflict = pivot.InColumns.FirstOrDefault(c => grouping.Contains(c.Value, StringComparer.OrdinalIgnoreCase));
+            if (conflict != null)
+                throw new InvalidOperationException(string.Format("The column name \"{0}\" specified in the PIVOT operator conflicts with the existing column name in the PIVOT argument.", conflict.Value));
+
+            int number;
+            var aggregate = string.Join(".", pivot.AggregateFunctionIdentifier.Identifiers.Select(i => i.Value));
+            var columns = grouping.Select(Quote).Concat(pivot.InColumns.Select(c => string.Format("{0}(CASE WHEN {1} = {2} THEN {3} END) AS {4}",
+                aggregate, Quote(pivotColumn), int.TryParse(c.Value, out number) ? c.Value : "'" + c.Value.Replace("'", "''") + "'", Quote(valueColumn), Quote(c.Value))));
+            return string.Format("(SELECT {0} FROM {1}{2}) AS {3}", string.Join(", ", columns), sql.Substring(source.StartOffset, source.FragmentLength),
+                grouping.Count == 0 ? string.Empty : " GROUP BY " + string.Join(", ", grouping.Select(Quote)), Quote(pivot.Alias.Value));
+        }
+
+        private static string Quote(string name)
+        {
+            return "\"" + name.Replace("\"", "\"\"") + "\"";
+        }
+
         private sealed class StatementVisitor : TSqlFragmentVisitor
         {
             public readonly List<QuerySpecification> TopQueries = new List<QuerySpecification>();
+            public readonly List<PivotedTableReference> Pivots = new List<PivotedTableReference>();
             public readonly List<string> Variables = new List<string>();
 
             public override void Visit(QuerySpecification node)
             {
                 if (node.TopRowFilter != null)
                     TopQueries.Add(node);
+            }
+
+            public override void Visit(PivotedTableReference node)
+            {
+                Pivots.Add(node);
             }
 
             public override void Visit(VariableReference node)

@@ -7,10 +7,10 @@ CREATE TABLE umbracoLanguage (id INTEGER PRIMARY KEY, languageISOCode TEXT);
 CREATE TABLE cmsContentType (pk INTEGER PRIMARY KEY, nodeId INTEGER, alias TEXT, masterContentType INTEGER);
 CREATE TABLE cmsContentTypeAllowedContentType (nodeId INTEGER, parentContentTypeId INTEGER);
 CREATE TABLE cmsContentType2ContentType (parentContentTypeId INTEGER, childContentTypeId INTEGER);
-CREATE TABLE cmsPropertyType (id INTEGER PRIMARY KEY, contentTypeId INTEGER, alias TEXT, propertyEditorAlias TEXT);
+CREATE TABLE cmsPropertyType (id INTEGER PRIMARY KEY, contentTypeId INTEGER, alias TEXT, propertyEditorAlias TEXT, dataTypeId INTEGER);
 CREATE TABLE cmsPropertyData (id INTEGER PRIMARY KEY, contentNodeId INTEGER, propertytypeid INTEGER,
     dataInt INTEGER, dataNvarchar TEXT, dataNtext TEXT, xmlValue TEXT);
-CREATE TABLE cmsDataType (pk INTEGER PRIMARY KEY, nodeId INTEGER, propertyEditorAlias TEXT);
+CREATE TABLE cmsDataType (pk INTEGER PRIMARY KEY, nodeId INTEGER, propertyEditorAlias TEXT, dbType TEXT);
 CREATE TABLE cmsDataTypePreValues (id INTEGER PRIMARY KEY, datatypeNodeId INTEGER, value TEXT);
 CREATE TABLE cmsContentXml (nodeId INTEGER PRIMARY KEY, xml TEXT);
 CREATE TABLE cmsContent (pk INTEGER PRIMARY KEY, nodeId INTEGER, contentType TEXT, templateId INTEGER);
