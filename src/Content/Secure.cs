@@ -856,8 +856,6 @@ namespace CMSImport.UmbracoDataProvider.Content {
         private readonly Feedback mediaLocationFeedback = new Feedback();
         private UmbracoContentDataProvider dataProvider;
 
-        private bool contentTypesInitialized;
-
         private bool dataSourceChanged;
 
         private bool canGoNext;
@@ -923,6 +921,7 @@ namespace CMSImport.UmbracoDataProvider.Content {
         private void DataSourceTextChanged(object sender, EventArgs e)
         {
             this.DataSourceChanged = true;
+            this.ContentTypesInitialized = false;
             this.LoadContentTypes();
         }
 
@@ -991,7 +990,7 @@ namespace CMSImport.UmbracoDataProvider.Content {
         }
 
         /// <summary>
-        /// Binds the content types only once per form instance. After binding, the saved provider's
+        /// Binds the content types only once per settings step. After binding, the saved provider's
         /// selections are restored, and a start node of 0 is shown as empty.
         /// </summary>
         private void LoadContentTypes()
@@ -1005,9 +1004,9 @@ namespace CMSImport.UmbracoDataProvider.Content {
                     this.contentTypeDropDownList.DataValueField = StringPool.Get(1192529974);
                     this.contentTypeDropDownList.DataBind();
                     this.ContentTypesInitialized = true;
-                    // This copies from GetDataProvider() and assumes it is non-null whenever the
-                    // connection string validates.
-                    if (!string.IsNullOrWhiteSpace(this.dataSourceTextBox.Text))
+                    // The saved provider's choices are copied only when there is one; a new import
+                    // has none.
+                    if (this.GetDataProvider() != null)
                     {
                         this.contentTypeDropDownList.SetSelectedValue(this.GetDataProvider().ContentTypeAlias);
                         this.startNodeTextBox.Text = this.GetDataProvider().StartNode == 0 ? string.Empty : this.GetDataProvider().StartNode.ToString();
@@ -1063,12 +1062,13 @@ namespace CMSImport.UmbracoDataProvider.Content {
         }
 
         /// <summary>
-        ///     Tells if the user needs to initialize the content type dropdownlist
+        ///     Tells if the user needs to initialize the content type dropdownlist; kept in view state,
+        ///     so a postback does not bind the list again and lose the choice.
         /// </summary>
         public bool ContentTypesInitialized
         {
-            get { return this.contentTypesInitialized; }
-            set { this.contentTypesInitialized = value; }
+            get { return this.ViewState["ContentTypesInitialized"] as bool? ?? false; }
+            set { this.ViewState["ContentTypesInitialized"] = value; }
         }
 
         /// <summary>

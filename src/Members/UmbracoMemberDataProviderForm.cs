@@ -12,12 +12,6 @@ namespace CMSImport.UmbracoDataProvider.Members
     [DataProviderForm(DataProviderAlias = "Umbraco members")]
     public class UmbracoMemberDataProviderForm : DataProviderForm, IWizardNextButtonHandler
     {
-        /// <summary>
-        /// Set once the member type list has been bound, so later calls do not rebind it and lose
-        /// the selection.
-        /// </summary>
-        private bool _memberTypesInitialized;
-
         private readonly TextBox _dataSourceTextBox = new TextBox();
         private readonly DropDownList _memberTypesList = new DropDownList();
 
@@ -92,10 +86,15 @@ namespace CMSImport.UmbracoDataProvider.Members
             return dataConnectionIsValid;
         }
 
+        /// <summary>
+        /// Set once the member type list has been bound, so later calls and postbacks do not rebind
+        /// it and lose the selection; kept in view state with the connection string it was bound
+        /// from, and unset for another one.
+        /// </summary>
         public bool MemberTypesInitialized
         {
-            get { return _memberTypesInitialized; }
-            set { _memberTypesInitialized = value; }
+            get { return _dataSourceTextBox.Text.Equals(ViewState["MemberTypesSource"]); }
+            set { ViewState["MemberTypesSource"] = value ? _dataSourceTextBox.Text : null; }
         }
 
         /// <summary>
@@ -144,8 +143,8 @@ namespace CMSImport.UmbracoDataProvider.Members
 
         private void InitializeMemberTypes()
         {
-            // Skips binding when the connection is invalid or the list is already bound; a later
-            // change of connection string does not reload the types.
+            // Skips binding when the connection is invalid or the list is already bound from this
+            // connection string; another connection string reloads the types.
             if (SqlServerHelper.ValidateSqlConnection(_dataSourceTextBox.Text) && !MemberTypesInitialized)
             {
                 _memberTypesList.DataSource =
