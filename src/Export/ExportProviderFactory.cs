@@ -28,13 +28,13 @@ namespace CMSImport.UmbracoDataProvider.Export
 
     /// <summary>
     /// Rebuilds the whole list under the lock, so a parser class without a ValueParserAttribute
-    /// stops discovery with an exception.
+    /// stops discovery with an exception; the list is handed out only once it is complete.
     /// </summary>
     static void FindValueParsers()
     {
       lock (_lockObj)
       {
-        valueparsers = new List<ValueParser>();
+        var found = new List<ValueParser>();
 
         //Find all the ValueParsers
         var types = TypeFinder.FindClassesOfType<ValueParser>();
@@ -50,9 +50,11 @@ namespace CMSImport.UmbracoDataProvider.Export
             if (!attributes.Any())
               throw new AttributeMissingException(type.Name);
 
-            valueparsers.Add(instance);
+            found.Add(instance);
           }
         }
+
+        valueparsers = found;
       }
     }
 
