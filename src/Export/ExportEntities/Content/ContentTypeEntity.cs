@@ -123,15 +123,14 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
             string aliasColumn = CMSImport.UmbracoDataProvider.Helper.EnvironmentHelper.SupportsPropertyEditorAliasColumn(ConnectionString) ? "propertyEditorAlias" : "controlId";
             // Only one of the two literal column names is formatted into the SQL. If the alias
             // matches no content type, the subquery yields NULL and no rows come back.
-            DataTable dtPropertyTypes = SqlServerHelper.GetData(string.Format(@"SELECT pt.id AS propertyTypeId, pt.alias, pt.{0} FROM cmsPropertyType AS pt WHERE contentTypeId = (SELECT nodeId FROM cmsContentType WHERE alias = @contentType)", aliasColumn),
+            DataTable dtPropertyTypes = SqlServerHelper.GetData(string.Format(@"SELECT pt.id AS propertyTypeId, pt.alias, pt.{0}, dt.dbType FROM cmsPropertyType AS pt LEFT JOIN cmsDataType AS dt ON dt.nodeId = pt.dataTypeId WHERE contentTypeId = (SELECT nodeId FROM cmsContentType WHERE alias = @contentType)", aliasColumn),
                                                                     ConnectionString,
                                                                     new SqlParameter("@contentType", docTypeAlias));
 
             foreach (DataRow dr in dtPropertyTypes.Rows)
             {
-                // propertyTypeId is passed twice, once as the numeric id and once as a string for
-                // the third constructor argument.
-                properties.Add(new UmbracoPropertyInfo(dr["propertyTypeId"].ToInt(), dr["alias"].AsString(), dr["propertyTypeId"].AsString(), dr[aliasColumn].AsString(), false));
+                // The database type is the one of the property's data type.
+                properties.Add(new UmbracoPropertyInfo(dr["propertyTypeId"].ToInt(), dr["alias"].AsString(), dr["dbType"].AsString(), dr[aliasColumn].AsString(), false));
             }
 
             #region Get properties from the masterdoctype
@@ -206,8 +205,8 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
                 compositions.AddRange(SqlServerHelper.GetStringList(@"
                             SELECT ct.alias 
                             FROM cmsContentType2ContentType AS c2ct
-                            INNER JOIN cmsContentType AS ct ON c2ct.childContentTypeId = ct.nodeId
-                            WHERE parentContentTypeId IN (
+                            INNER JOIN cmsContentType AS ct ON c2ct.parentContentTypeId = ct.nodeId
+                            WHERE childContentTypeId IN (
                                 SELECT nodeId FROM cmsContentType WHERE alias = @alias
                             )",
                     ConnectionString,

@@ -91,9 +91,11 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
                                                                 SELECT
                                                                     pt.id AS propertyTypeId,
                                                                     pt.alias,
-                                                                    pt.{0}
+                                                                    pt.{0},
+                                                                    dt.dbType
                                                                 FROM
                                                                     cmsPropertyType AS pt
+                                                                    LEFT JOIN cmsDataType AS dt ON dt.nodeId = pt.dataTypeId
                                                                 WHERE
                                                                     contentTypeId = (
                                                                         SELECT nodeId FROM cmsContentType WHERE alias = @memberTypeAlias
@@ -106,7 +108,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
 
             foreach (DataRow dr in dtProperties.Rows)
             {
-                properties.Add(new UmbracoPropertyInfo(dr["propertyTypeId"].ToInt(), dr["alias"].AsString(), dr["propertyTypeId"].AsString(), dr[aliasColumn].AsString(), false));
+                properties.Add(new UmbracoPropertyInfo(dr["propertyTypeId"].ToInt(), dr["alias"].AsString(), dr["dbType"].AsString(), dr[aliasColumn].AsString(), false));
             }
 
             /// Add memberGroups to the list
