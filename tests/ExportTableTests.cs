@@ -48,13 +48,15 @@ namespace CMSImport.UmbracoDataProvider.Tests
             rows.Columns.Add("avatar", typeof(int));
             rows.Columns.Add("mentor", typeof(int));
             rows.Columns.Add("@memberGroups", typeof(string));
-            rows.Rows.Add(999, 4001, "3001,3002");
-            rows.Rows.Add(1060, 4002, "");
+            rows.Columns.Add("bio", typeof(string));
+            var bio = new string('b', 600);
+            rows.Rows.Add(999, 4001, "3001,3002", bio);
+            rows.Rows.Add(1060, 4002, "", null);
 
             var table = DataTableHelper.ParseValues(rows, new MemberTypeEntity(Source, "premium", "Premium member"), Source);
 
-            Assert.Equal(new object[] { DBNull.Value, "jdoe", "Gold,Silver" }, table.Rows[0].ItemArray);
-            Assert.Equal(new object[] { "1060", "4002", "" }, table.Rows[1].ItemArray);
+            Assert.Equal(new object[] { DBNull.Value, "jdoe", "Gold,Silver", bio }, table.Rows[0].ItemArray);
+            Assert.Equal(new object[] { "1060", "4002", "", DBNull.Value }, table.Rows[1].ItemArray);
         }
     }
 }

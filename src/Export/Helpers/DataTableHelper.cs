@@ -114,12 +114,12 @@ namespace CMSImport.UmbracoDataProvider.Export.Helpers
 
       foreach (DataColumn col in newDt.Columns)
       {
-        // Every column becomes a writable string of at least 500 characters, so parsed text such
-        // as file names or comma lists fits.
+        // Every column becomes a writable string; a limited one gets at least 500 characters, so
+        // parsed text such as file names or comma lists fits, and an unlimited one (-1) stays so.
         col.DataType = typeof(string);
         col.ReadOnly = false;
 
-        if (col.MaxLength < 500)
+        if (col.MaxLength >= 0 && col.MaxLength < 500)
           col.MaxLength = 500;
       }
 
