@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.Linq;
 using CMSImport.UmbracoDataProvider.Content;
 using CMSImport.UmbracoDataProvider.Dictionary;
@@ -36,22 +37,34 @@ namespace CMSImport.UmbracoDataProvider.Tests
         }
 
         [Fact]
-        public void ExportStatementsAreRefusedAsSqlServerRefusesThem()
+        public void DictionaryExportGivesARowAnItemWithAColumnALanguage()
         {
             var source = SourceDatabase.Create(
-                "INSERT INTO umbracoLanguage (id, languageISOCode) VALUES (1, 'en-US')",
-                "INSERT INTO cmsContentType (nodeId, alias) VALUES (1100, 'textPage'), (1300, 'premium')",
-                "INSERT INTO cmsPropertyType (id, contentTypeId, alias, propertyEditorAlias) VALUES (20, 1100, 'bodyText', 'Umbraco.TinyMCEv3'), (30, 1300, 'bio', 'Umbraco.TextboxMultiple')");
+                "INSERT INTO umbracoLanguage (id, languageISOCode) VALUES (1, 'en-US'), (2, 'nl-NL')",
+                "INSERT INTO cmsLanguageText (id, languageId, text, parent, value) VALUES (100, 1, 'greeting', 7, 'Hello'), (100, 2, 'greeting', 7, 'Hallo'), (101, 1, 'bye', 7, 'Goodbye')");
 
-            foreach (var export in new Action[]
+            var table = new DataTable();
+            table.Load(new UmbracoDictionaryProvider { DataSource = source }.GetData());
+
+            Assert.Equal(new[] { "text", "parent", "id", "1", "2" }, table.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new[] { "bye|7|101|Goodbye|", "greeting|7|100|Hello|Hallo" },
+                table.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)).OrderBy(r => r));
+        }
+
+        [Fact]
+        public void ContentAndMemberExportStatementsAreRefusedAsSqlServerRefusesThem()
+        {
+            var source = SourceDatabase.Create(SourceDatabase.Members.Concat(new[]
             {
-                () => new UmbracoContentDataProvider { DataSource = source, ContentTypeAlias = "textPage" }.GetData(),
-                () => new UmbracoMemberDataProvider { DataSource = source, MemberTypeAlias = "premium" }.GetData(),
-                () => new UmbracoDictionaryProvider { DataSource = source }.GetData()
-            })
-            {
-                Assert.StartsWith("Incorrect syntax", Assert.Throws<InvalidOperationException>(export).Message);
-            }
+                "INSERT INTO cmsContentType (nodeId, alias) VALUES (1100, 'textPage'), (1300, 'premium')",
+                "INSERT INTO cmsPropertyType (id, contentTypeId, alias, propertyEditorAlias) VALUES (20, 1100, 'bodyText', 'Umbraco.TinyMCEv3'), (30, 1300, 'bio', 'Umbraco.TextboxMultiple')"
+            }).ToArray());
+
+            Assert.StartsWith("Incorrect syntax", Assert.Throws<InvalidOperationException>(
+                () => new UmbracoContentDataProvider { DataSource = source, ContentTypeAlias = "textPage" }.GetData()).Message);
+            // The member statement is valid T-SQL; its property pivot still lists id and loginName.
+            Assert.StartsWith("The column name \"id\" specified in the PIVOT operator conflicts", Assert.Throws<InvalidOperationException>(
+                () => new UmbracoMemberDataProvider { DataSource = source, MemberTypeAlias = "premium" }.GetData()).Message);
         }
     }
 }

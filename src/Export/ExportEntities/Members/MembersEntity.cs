@@ -39,7 +39,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
 
             StringBuilder cols = new StringBuilder();
             StringBuilder mNcols = new StringBuilder();
-            string inString = string.Empty;
+            StringBuilder inString = new StringBuilder();
 
             // mNcols starts with id and loginName, and every later entry ends with a comma.
             mNcols.Append("[id],");
@@ -48,7 +48,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
             /// Add cols and merge statement
             SetCols(entity.Properties, cols, mNcols);
             /// Add memberGroups
-            this.SetCols(cols, mNcols);
+            this.SetCols(cols, inString);
             
             // Placeholder {0} receives the property and group select list, {1} receives the pivot
             // IN list from mNcols, and {2} receives inString. The inner join with BASE keeps only
@@ -84,9 +84,9 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
 	                        (
     	                        select 
 		                        mem.id,
-		                        max(case when (prop.alias='umbracoMemberLoginName') then (case when pd.dataInt is null then pd.datanvarchar else pd.dataInt end) else '' end)  as 'loginName',
-		                        max(case when (prop.alias='umbracoMemberEmail') then (case when pd.dataInt is null then pd.datanvarchar else pd.dataInt end) else '' end)  as 'email',
-		                        max(case when (prop.alias='umbracoMemberPassword') then (case when pd.dataInt is null then pd.datanvarchar else pd.dataInt end) else '' end)  as 'password'
+		                        max(case when (prop.alias='umbracoMemberLoginName') then (case when pd.dataInt is null then pd.datanvarchar else convert(nvarchar, pd.dataInt) end) else '' end)  as 'loginName',
+		                        max(case when (prop.alias='umbracoMemberEmail') then (case when pd.dataInt is null then pd.datanvarchar else convert(nvarchar, pd.dataInt) end) else '' end)  as 'email',
+		                        max(case when (prop.alias='umbracoMemberPassword') then (case when pd.dataInt is null then pd.datanvarchar else convert(nvarchar, pd.dataInt) end) else '' end)  as 'password'
 	                        from umbracoNode as mem
 	                        inner join cmsMember as m
 	                        on mem.id = m.nodeId
@@ -129,7 +129,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
 			                        ) AS PVT_MemGroup
 	                        ) as GROUPS
                         ON GROUPS.id = PVT.id
-                        ", cols, mNcols, inString),
+                        ", cols, mNcols.ToString().TrimEnd(','), inString),
              ConnectionString,
              new SqlParameter("@memberTypeAlias", MemberTypeAlias)
              ),
@@ -169,7 +169,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
         /// Sets the cols.
         /// </summary>
         /// <param name="cols">The columns.</param>
-        /// <param name="outCols">The out cols.</param>
+        /// <param name="outCols">The out cols: the group pivot's IN list.</param>
         private void SetCols(StringBuilder cols, StringBuilder outCols)
         {
             /// Add memberGroups
@@ -189,8 +189,10 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
                 iNString.AppendFormat("[{0}]", mg.GroupId);
 
                 // ISNULL turns a missing group membership into an empty string instead of NULL.
-                outCols.AppendFormat("ISNULL([{0}], '') AS [{0}],", mg.GroupId);
+                cols.AppendFormat("ISNULL([{0}], '') AS [{0}],", mg.GroupId);
             }
+
+            outCols.Append(iNString);
 
             // This entry has no trailing comma, so it must be the last one in cols. With no
             // groups, it reduces to " AS [memberGroups]".

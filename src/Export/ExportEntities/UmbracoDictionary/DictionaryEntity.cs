@@ -43,9 +43,9 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.UmbracoDictionary
 
                         PIVOT (
 	                        MAX([value])
-	                        FOR languageId IN ({0})
+	                        FOR languageId IN ({1})
                         ) AS pvt
-                ", cols, inString), ConnectionString);
+                ", cols, inString.ToString().TrimEnd(',')), ConnectionString);
         }
 
         /// <summary>
