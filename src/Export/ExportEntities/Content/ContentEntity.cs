@@ -41,8 +41,8 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
             /// Check with startnode
             if (StartNodeAlso && StartNodeId > 0)
             {
-                // With a start node the query adds node.id = @nodeId to both halves, so the result
-                // holds at most the start node itself and none of its descendants.
+                // With a start node the query also takes node.id = @nodeId in both halves, so the
+                // result holds the start node itself beside its descendants.
                 dtData = SqlServerHelper.GetData(@"
                                                 SELECT [id]
 		                                                ,[parentID]
@@ -76,8 +76,8 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
 			                                                WHERE 
 				                                                node.nodeObjectType = N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' 
 				                                                AND content.contentType = N'MemberState'
-                                                                AND node.path LIKE N'%' + @nodeName + N'%'
-                                                                AND node.id = @nodeId
+                                                                AND (N',' + node.path LIKE N'%' + @nodeName + N'%'
+                                                                OR node.id = @nodeId)
 
 			                                                UNION ALL
 			                                                SELECT 
@@ -102,13 +102,13 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
 				                                                contentVer.contentId = node.id AND
 				                                                docVer.id = contentVer.id AND 
 				                                                docVer.versionId = doc.versionId AND 
-				                                                pNode.nodeObjectType = N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' AND 
+				                                                node.nodeObjectType = N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' AND 
 				                                                contentVer.[current] = 1 AND 
 				                                                pNode.nodeObjectType <> N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' AND 
 				                                                (doc.published = 1 OR doc.newest = 1) AND 
 				                                                content.contentType = @contentType
-                                                                AND node.path LIKE N'%' + @nodeName + N'%'
-                                                                AND node.id = @nodeId
+                                                                AND (N',' + node.path LIKE N'%' + @nodeName + N'%'
+                                                                OR node.id = @nodeId)
 		                                                ) AS N
                                                 FOR XML PATH (@fixedRootItem)
                                                 ",
@@ -120,8 +120,9 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
             /// Check without startnode
             else
             {
-                // Without a start node, every node whose path contains the value from GetPath is
-                // returned, or the ",-1," fallback when no start node is set.
+                // Every node whose path, with a leading comma, contains the value from GetPath is
+                // returned: the start node's descendants, or with no start node every node under
+                // the root (",-1,").
                 dtData = SqlServerHelper.GetData(@"
                                                 SELECT [id]
 		                                                ,[parentID]
@@ -155,7 +156,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
 			                                                WHERE 
 				                                                node.nodeObjectType = N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' 
 				                                                AND content.contentType = N'MemberState'
-                                                                AND node.path LIKE N'%' + @nodeName + N'%'
+                                                                AND N',' + node.path LIKE N'%' + @nodeName + N'%'
 
 			                                                UNION ALL
 			                                                SELECT 
@@ -180,11 +181,11 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
 				                                                contentVer.contentId = node.id AND
 				                                                docVer.id = contentVer.id AND 
 				                                                docVer.versionId = doc.versionId AND 
-				                                                pNode.nodeObjectType = N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' AND 
+				                                                node.nodeObjectType = N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' AND 
 				                                                contentVer.[current] = 1 AND 
 				                                                pNode.nodeObjectType <> N'C66BA18E-EAF3-4CFF-8A22-41B16D66A972' AND 
 				                                                (doc.published = 1 OR doc.newest = 1) AND 
-				                                                content.contentType = @contentType AND node.path LIKE N'%' + @nodeName + N'%'
+				                                                content.contentType = @contentType AND N',' + node.path LIKE N'%' + @nodeName + N'%'
 		                                                ) AS N
                                                 FOR XML PATH (@fixedRootItem)
                                                 ",
@@ -204,8 +205,9 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
         /// <returns>The path.</returns>
         public string GetPath()
         {
-            // GetPath wraps the stored path in commas so the LIKE filter compares whole ids; for
-            // example, a path of "-1,1050" becomes ",-1,1050,".
+            // GetPath wraps the stored path in commas so the LIKE filter, which puts a comma before
+            // each stored path, compares whole ids; for example, a path of "-1,1050" becomes
+            // ",-1,1050,", which ",-1,1050,1060" contains.
             if (StartNodeId > 0)
             {
                 // This query runs on every call, and GetAllContent calls GetPath once per export.
