@@ -921,7 +921,6 @@ namespace CMSImport.UmbracoDataProvider.Content {
         private void DataSourceTextChanged(object sender, EventArgs e)
         {
             this.DataSourceChanged = true;
-            this.ContentTypesInitialized = false;
             this.LoadContentTypes();
         }
 
@@ -1062,13 +1061,14 @@ namespace CMSImport.UmbracoDataProvider.Content {
         }
 
         /// <summary>
-        ///     Tells if the user needs to initialize the content type dropdownlist; kept in view state,
-        ///     so a postback does not bind the list again and lose the choice.
+        ///     Tells if the user needs to initialize the content type dropdownlist; kept in view state
+        ///     with the connection string it was bound from, so a postback does not bind the list again
+        ///     and lose the choice, while another connection string does.
         /// </summary>
         public bool ContentTypesInitialized
         {
-            get { return this.ViewState["ContentTypesInitialized"] as bool? ?? false; }
-            set { this.ViewState["ContentTypesInitialized"] = value; }
+            get { return this.dataSourceTextBox.Text.Equals(this.ViewState["ContentTypesSource"]); }
+            set { this.ViewState["ContentTypesSource"] = value ? this.dataSourceTextBox.Text : null; }
         }
 
         /// <summary>
