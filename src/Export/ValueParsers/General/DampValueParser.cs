@@ -7,7 +7,7 @@ using System.Xml.XPath;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
 {
-  [ValueParser(PropertyEditorAlias = "ef94c406-9e83-4058-a780-0375624ba7ca")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.DAMPAlias)]
   public class DampValueParser : ValueParser
   {
     /// <summary>

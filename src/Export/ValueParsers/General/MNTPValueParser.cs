@@ -5,9 +5,9 @@ using System.Xml.Linq;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
 {
-  [ValueParser(PropertyEditorAlias = "7e062c13-7c41-4ad9-b389-41d88aeef87c")]
-  [ValueParser(PropertyEditorAlias = "c2d6894b-e788-4425-bcf2-308568e3d38b")]
-  [ValueParser(PropertyEditorAlias = "Umbraco.MultiNodeTreePicker")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.LegacyMNTPAlias)]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.UcomponentsMNTPAlias)]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.MNTPAlias)]
   public class MNTPValueParser : ValueParser
   {
     /// <summary>

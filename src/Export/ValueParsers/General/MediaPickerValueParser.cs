@@ -3,7 +3,7 @@ using CMSImport.UmbracoDataProvider.Export.ExportEntities.Nodes;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
 {
-  [ValueParser(PropertyEditorAlias = "ead69342-f06d-4253-83ac-28000225583b")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.MediaPickerAlias)]
   public class MediaPickerValueParser : ValueParser
   {
     public override object Parse(UmbracoPropertyInfo propertyInfo, object value, string connectionstring)

@@ -3,10 +3,10 @@ using System.Text;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
 {
-  [ValueParser(PropertyEditorAlias = "Umbraco.DropDownMultiple")]
-  [ValueParser(PropertyEditorAlias = "928639ed-9c73-4028-920c-1e55dbb68783")]
-  [ValueParser(PropertyEditorAlias = "b4471851-82b6-4c75-afa4-39fa9c6a75e9")]
-  [ValueParser(PropertyEditorAlias = "Umbraco.CheckBoxList")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.MultiDropdownAlias)]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.LegacyMultiDropdownAlias)]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.LegacyCheckboxPropertyEditorAlias)]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.CheckboxPropertyEditorAlias)]
   public class MultiValueListParser : ValueParser
   {
     /// <summary>

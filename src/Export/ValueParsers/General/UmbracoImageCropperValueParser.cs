@@ -3,7 +3,7 @@ using CMSImportLibrary.Helpers;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
 {
-  [ValueParser(PropertyEditorAlias = "Umbraco.ImageCropper")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.General.ImageCropperAlias)]
   public class UmbracoImageCropperValueParser : ValueParser
   {
     public override object Parse(UmbracoPropertyInfo propertyInfo, object value, string connectionstring)

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.Members
 {
-  [ValueParser(PropertyEditorAlias = "f885ed54-29a9-4522-b3c5-7f0d8d82ce7e")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.Members.MemberGroupPropertyAlias)]
   public class MemberGroupValueParser : ValueParser
   {
     /// <summary>

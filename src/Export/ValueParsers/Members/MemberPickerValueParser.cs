@@ -3,7 +3,7 @@ using CMSImport.UmbracoDataProvider.Export.ExportEntities.Members;
 
 namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.Members
 {
-  [ValueParser(PropertyEditorAlias = "39F533E4-0551-4505-A64B-E0425C5CE775")]
+  [ValueParser(PropertyEditorAlias = ExportConstants.Members.MemberPickerAlias)]
   public class MemberPickerValueParser : ValueParser
   {
     public override object Parse(UmbracoPropertyInfo propertyInfo, object value, string connectionstring)
