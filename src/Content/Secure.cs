@@ -892,21 +892,21 @@ namespace CMSImport.UmbracoDataProvider.Content {
             dataSourceTextBox.TextChanged += this.DataSourceTextChanged;
             this.mediaLocationFeedback.ID = StringPool.Get(1192530464);
             // ReSharper restore DoNotCallOverridableMethodsInConstructor
-            var privatePanel = new PropertyPanel { ID = StringPool.Get(1192530444), Text = StringPool.Get(1192530416).GetText() };
-            privatePanel.Controls.Add(this.dataSourceTextBox);
-            var privatePanel1 = new PropertyPanel { ID = StringPool.Get(1192530388), Text = StringPool.Get(1192530914).GetTextWithDescrtiptionforPropertyPanel(StringPool.Get(1192530367)) };
-            privatePanel1.Controls.Add(this.contentTypeDropDownList);
-            var privatePanel2 = new PropertyPanel { ID = StringPool.Get(1192530311), Text = StringPool.Get(1192530871).GetTextWithDescrtiptionforPropertyPanel(StringPool.Get(1192530291)) };
-            privatePanel2.Controls.Add(this.startNodeTextBox);
-            var privatePanel3 = new PropertyPanel { ID = StringPool.Get(1192530237), Text = StringPool.Get(1192530826).GetTextWithDescrtiptionforPropertyPanel(StringPool.Get(1192530213)) };
-            privatePanel3.Controls.Add(this.importStartNodeAlsoCheckBox);
+            var dataSourcePropertyPanel = new PropertyPanel { ID = StringPool.Get(1192530444), Text = StringPool.Get(1192530416).GetText() };
+            dataSourcePropertyPanel.Controls.Add(this.dataSourceTextBox);
+            var contentTypePropertyPanel = new PropertyPanel { ID = StringPool.Get(1192530388), Text = StringPool.Get(1192530914).GetTextWithDescrtiptionforPropertyPanel(StringPool.Get(1192530367)) };
+            contentTypePropertyPanel.Controls.Add(this.contentTypeDropDownList);
+            var startNodePropertyPanel = new PropertyPanel { ID = StringPool.Get(1192530311), Text = StringPool.Get(1192530871).GetTextWithDescrtiptionforPropertyPanel(StringPool.Get(1192530291)) };
+            startNodePropertyPanel.Controls.Add(this.startNodeTextBox);
+            var importStartNodeAlsoPropertyPanel = new PropertyPanel { ID = StringPool.Get(1192530237), Text = StringPool.Get(1192530826).GetTextWithDescrtiptionforPropertyPanel(StringPool.Get(1192530213)) };
+            importStartNodeAlsoPropertyPanel.Controls.Add(this.importStartNodeAlsoCheckBox);
             this.mediaLocationFeedback.type = Feedback.feedbacktype.notice;
             this.mediaLocationFeedback.Text = StringPool.Get(1192530154).GetText();
-            this.optionsPlaceHolder.Controls.Add(privatePanel1);
-            this.optionsPlaceHolder.Controls.Add(privatePanel2);
-            this.optionsPlaceHolder.Controls.Add(privatePanel3);
+            this.optionsPlaceHolder.Controls.Add(contentTypePropertyPanel);
+            this.optionsPlaceHolder.Controls.Add(startNodePropertyPanel);
+            this.optionsPlaceHolder.Controls.Add(importStartNodeAlsoPropertyPanel);
             this.Controls.Add(this.mediaLocationFeedback);
-            this.Controls.Add(privatePanel);
+            this.Controls.Add(dataSourcePropertyPanel);
             this.Controls.Add(this.optionsPlaceHolder);
             // Child controls must exist before the saved provider's values are copied into them.
             this.EnsureChildControls();
@@ -1192,10 +1192,10 @@ namespace CMSImport.UmbracoDataProvider.Dictionary
             // ReSharper disable DoNotCallOverridableMethodsInConstructor
             base.OnInit(e);
             // ReSharper restore DoNotCallOverridableMethodsInConstructor
-            var privatePanel = new PropertyPanel { ID = StringPool.Get(1192529953), Text = StringPool.Get(1192530416).GetText() };
+            var dataSourcePropertyPanel = new PropertyPanel { ID = StringPool.Get(1192529953), Text = StringPool.Get(1192530416).GetText() };
             this.dataSourceTextBox.CssClass = StringPool.Get(1192529921);
-            privatePanel.Controls.Add(this.dataSourceTextBox);
-            this.Controls.Add(privatePanel);
+            dataSourcePropertyPanel.Controls.Add(this.dataSourceTextBox);
+            this.Controls.Add(dataSourcePropertyPanel);
             this.EnsureChildControls();
         }
 

@@ -18,9 +18,9 @@ namespace CMSImport.UmbracoDataProvider.Export
     /// </summary>
     public static object Parse(UmbracoPropertyInfo propertyInfo, object value, string connectionstring)
     {
-      foreach (var valuep in EnsureValueParserSearch().Where(p => p.PropertyEditorAliasses.Contains(propertyInfo.PropertyEditorAlias)))
+      foreach (var valueParser in EnsureValueParserSearch().Where(p => p.PropertyEditorAliasses.Contains(propertyInfo.PropertyEditorAlias)))
       {
-        value = valuep.Parse(propertyInfo, value, connectionstring);
+        value = valueParser.Parse(propertyInfo, value, connectionstring);
       }
 
       return value;

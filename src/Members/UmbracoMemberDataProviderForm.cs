@@ -15,7 +15,7 @@ namespace CMSImport.UmbracoDataProvider.Members
         private readonly TextBox _dataSourceTextBox = new TextBox();
         private readonly DropDownList _memberTypesList = new DropDownList();
 
-        private readonly PropertyPanel _urlPropertyPanel = new PropertyPanel();
+        private readonly PropertyPanel _memberTypePropertyPanel = new PropertyPanel();
 
         public UmbracoMemberDataProviderForm()
         {
@@ -35,14 +35,14 @@ namespace CMSImport.UmbracoDataProvider.Members
             };
             dataSourcePropertyPanel.Controls.Add(_dataSourceTextBox);
 
-            _urlPropertyPanel.ID = "memberTypePanel";
-            _urlPropertyPanel.Text = TextHelper.GetTextWithDescrtiptionforPropertyPanel("dpMemberType", "dpMemberTypeDescription");
+            _memberTypePropertyPanel.ID = "memberTypePanel";
+            _memberTypePropertyPanel.Text = TextHelper.GetTextWithDescrtiptionforPropertyPanel("dpMemberType", "dpMemberTypeDescription");
 
             _memberTypesList.ID = "umbracoMemberTypesDL";
-            _urlPropertyPanel.Controls.Add(_memberTypesList);
+            _memberTypePropertyPanel.Controls.Add(_memberTypesList);
 
             Controls.Add(dataSourcePropertyPanel);
-            Controls.Add(_urlPropertyPanel);
+            Controls.Add(_memberTypePropertyPanel);
 
             // Child controls must exist before the member types are bound into the list.
             EnsureChildControls();
@@ -62,7 +62,7 @@ namespace CMSImport.UmbracoDataProvider.Members
 
             // The member type picker is shown only while the connection string opens a SQL
             // connection.
-            _urlPropertyPanel.Visible = SqlServerHelper.ValidateSqlConnection(_dataSourceTextBox.Text);
+            _memberTypePropertyPanel.Visible = SqlServerHelper.ValidateSqlConnection(_dataSourceTextBox.Text);
         }
 
         public override bool Validate()
@@ -114,7 +114,7 @@ namespace CMSImport.UmbracoDataProvider.Members
                 if (!string.IsNullOrWhiteSpace(umbracoMemberDataProvider.MemberTypeAlias))
                 {
                     SelectControlsHelper.SetSelectedValue(_memberTypesList, umbracoMemberDataProvider.MemberTypeAlias);
-                    _urlPropertyPanel.Visible = true;
+                    _memberTypePropertyPanel.Visible = true;
                     CanGoNext = true;
                 }
             }

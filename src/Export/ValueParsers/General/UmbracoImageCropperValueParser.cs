@@ -12,10 +12,10 @@ namespace CMSImport.UmbracoDataProvider.Export.ValueParsers.General
       // unchanged.
       if (value.AsString().IsJSON())
       {
-        var jobject = JSONHelper.GetValue(value.AsString(), "src");
+        var src = JSONHelper.GetValue(value.AsString(), "src");
 
-        if (!string.IsNullOrWhiteSpace(jobject))
-          return jobject;
+        if (!string.IsNullOrWhiteSpace(src))
+          return src;
       }
 
       return value;
