@@ -797,8 +797,7 @@ namespace CMSImport.UmbracoDataProvider.Content {
         private string GetMediaFileTemplate(string fileName)
         {
             fileName = MediaImportHelper.ReplaceMediaFolder(fileName);
-            var template = MediaImportHelper.GetImageUrlWithoutDimensions(fileName);
-            return template;
+            return MediaImportHelper.GetImageUrlWithoutDimensions(fileName);
         }
 
         /// <summary>
@@ -1126,8 +1125,7 @@ namespace CMSImport.UmbracoDataProvider.Dictionary
         public override IDataReader GetData()
         {
             var dictionaryEntity = new DictionaryEntity(DataSource);
-            var dict = dictionaryEntity.GetAllItems();
-            return dict.CreateDataReader();
+            return dictionaryEntity.GetAllItems().CreateDataReader();
         }
 
         /// <summary>
