@@ -95,13 +95,13 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
             List<UmbracoPropertyInfo> properties = new List<UmbracoPropertyInfo>
                                                 {
                                                     // Default Umbraco properties
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.Id, DBType.DataInt, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedDBAlias, true),
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.ParentId, DBType.DataInt, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedDBAlias, true),
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.NodeName, DBType.DataNvarchar, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedDBAlias, true),
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.CreateDate, DBType.DataDate, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedDBAlias, true),
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.UpdateDate, DBType.DataDate, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedDBAlias, true),
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.PublishDate, DBType.DataDate, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedAlias, true),
-                                                    new UmbracoPropertyInfo(0, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.ExpireDate, DBType.DataDate, CMSImport.UmbracoDataProvider.Export.ExportConstants.Content.FixedAlias, true)
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.Id, DBType.DataInt, ExportConstants.Content.FixedDBAlias, true),
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.ParentId, DBType.DataInt, ExportConstants.Content.FixedDBAlias, true),
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.NodeName, DBType.DataNvarchar, ExportConstants.Content.FixedDBAlias, true),
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.CreateDate, DBType.DataDate, ExportConstants.Content.FixedDBAlias, true),
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.UpdateDate, DBType.DataDate, ExportConstants.Content.FixedDBAlias, true),
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.PublishDate, DBType.DataDate, ExportConstants.Content.FixedAlias, true),
+                                                    new UmbracoPropertyInfo(0, ExportConstants.Content.ExpireDate, DBType.DataDate, ExportConstants.Content.FixedAlias, true)
                                                 };
 
             // Get the 'normal' document propertys
@@ -120,7 +120,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Content
             List<UmbracoPropertyInfo> properties = new List<UmbracoPropertyInfo>();
 
             // Get property types
-            string aliasColumn = CMSImport.UmbracoDataProvider.Helper.EnvironmentHelper.SupportsPropertyEditorAliasColumn(ConnectionString) ? "propertyEditorAlias" : "controlId";
+            string aliasColumn = EnvironmentHelper.SupportsPropertyEditorAliasColumn(ConnectionString) ? "propertyEditorAlias" : "controlId";
             // Only one of the two literal column names is formatted into the SQL. If the alias
             // matches no content type, the subquery yields NULL and no rows come back.
             DataTable dtPropertyTypes = SqlServerHelper.GetData(string.Format(@"SELECT pt.id AS propertyTypeId, pt.alias, pt.{0}, dt.dbType FROM cmsPropertyType AS pt LEFT JOIN cmsDataType AS dt ON dt.nodeId = pt.dataTypeId WHERE contentTypeId = (SELECT nodeId FROM cmsContentType WHERE alias = @contentType)", aliasColumn),

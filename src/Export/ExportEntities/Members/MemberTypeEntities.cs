@@ -84,7 +84,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
         private void SetupProperties()
         {
             /// Get all the properties of the membertype
-            string aliasColumn = CMSImport.UmbracoDataProvider.Helper.EnvironmentHelper.SupportsPropertyEditorAliasColumn(ConnectionString) ? "propertyEditorAlias" : "controlId";
+            string aliasColumn = EnvironmentHelper.SupportsPropertyEditorAliasColumn(ConnectionString) ? "propertyEditorAlias" : "controlId";
             // An unknown alias makes the subquery NULL, which leaves the property list with only
             // the member groups entry.
             DataTable dtProperties = SqlServerHelper.GetData(string.Format(@"

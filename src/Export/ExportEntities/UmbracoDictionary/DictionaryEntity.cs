@@ -99,7 +99,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.UmbracoDictionary
         {
             // Languages are read in the order the database returns them, with no explicit
             // ordering, and that order sets the order of the dictionary columns.
-            return SqlServerHelper.GetData(@"SELECT id, languageISOCode FROM umbracoLanguage", ConnectionString).Rows.Cast<System.Data.DataRow>().Select(r => new LanguageEntity(r["id"].ToInt(), string.Format("[{0}]", r["languageISOCode"])))
+            return SqlServerHelper.GetData(@"SELECT id, languageISOCode FROM umbracoLanguage", ConnectionString).Rows.Cast<DataRow>().Select(r => new LanguageEntity(r["id"].ToInt(), string.Format("[{0}]", r["languageISOCode"])))
                                               .ToList();
         }
 
