@@ -47,7 +47,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.DataTypes
         {
             // The V6 or V4 query is chosen by whether the schema supports property editor aliases.
             // The list is loaded once in the constructor and never refreshed.
-            var values = SqlServerHelper.GetData(CMSImport.UmbracoDataProvider.Helper.EnvironmentHelper.SupportsPropertyEditorAliasColumn(connectionString) ? Queries.DataType.GetAllPrevaluesForDataTypeV6 : Queries.DataType.GetAllPrevaluesForDataTypeV4,
+            var values = SqlServerHelper.GetData(Helper.EnvironmentHelper.SupportsPropertyEditorAliasColumn(connectionString) ? Queries.DataType.GetAllPrevaluesForDataTypeV6 : Queries.DataType.GetAllPrevaluesForDataTypeV4,
                 connectionString, new System.Data.SqlClient.SqlParameter("@dataTypePropertyEditor", propertyEditorAlias)).Rows.Cast<System.Data.DataRow>().Select(r => new Prevalue
                 {
                     Id = r["id"].ToInt(),

@@ -112,7 +112,7 @@ namespace CMSImport.UmbracoDataProvider.Export.ExportEntities.Members
             }
 
             /// Add memberGroups to the list
-            properties.Add(new UmbracoPropertyInfo(0, Export.ExportConstants.Members.MemberGroupName, DBType.DataNvarchar, Export.ExportConstants.Members.MemberGroupPropertyAlias, true));
+            properties.Add(new UmbracoPropertyInfo(0, ExportConstants.Members.MemberGroupName, DBType.DataNvarchar, ExportConstants.Members.MemberGroupPropertyAlias, true));
 
             SetProperties(properties);
         }
